@@ -1,0 +1,14 @@
+public class CardController
+{
+    /// <summary>
+    /// Pairs the card data with the view that displays it.
+    /// </summary>
+    public CardIdentity CardIdentity { get; }
+    public CardView CardView { get; }
+
+    public CardController(CardIdentity cardIdentity, CardView cardView)
+    {
+        CardIdentity = cardIdentity;
+        CardView = cardView;
+    }
+}
