@@ -27,6 +27,27 @@ public enum Suit
 }
 
 /// <summary>
+/// Enum to represent the values of playing cards, from Ace to King.
+/// </summary>
+public enum Value
+{
+    Undefined,
+    Ace,
+    Two,
+    Three,
+    Four,
+    Five,
+    Six,
+    Seven,
+    Eight,
+    Nine,
+    Ten,
+    Jack,
+    Queen,
+    King,
+}
+
+/// <summary>
 /// View class for the blackjack table.
 /// </summary>
 public class TableView : MonoBehaviour, IGameView
