@@ -136,11 +136,12 @@ public class Game : MonoBehaviour
     {
         Debug.Log("Initialize");
         
-        // On a restart after game over or completion, the previous view is reset before a fresh
-        // model replaces the old one.
+        // On a restart after game over or completion, the previous view is reset, and the old
+        // table's button listeners removed, before a fresh model and table replace the old ones.
         if (_view != null)
         {
             _view.ResetAll();
+            _view.Deinitialize();
         }
         
         _model = new GameModel();

@@ -51,15 +51,6 @@ public class TableController
         _dealerHand.Conceal();
     }
 
-    /// <summary>
-    /// Finalizer timing is up to the garbage collector, so button listeners may stay attached well
-    /// after the table is dropped.
-    /// </summary>
-    ~TableController()
-    {
-        _view.Deinitialize();
-    }
-
     public void Deal()
     {
         //make sure the hole card is concealed
@@ -104,11 +95,16 @@ public class TableController
         _dealerHand.Clear();
         // Conceal again after clearing so the next deal starts with the hole card hidden.
         _dealerHand.Conceal();
+        // The sleeve keeps its card between rounds, so that card stays in play and out of the
+        // discard pile until a swap brings it into a hand.
+        CardIdentity sleeveCard = _sleeveHand[0];
+        _cardsInPlay.Remove(sleeveCard);
         foreach (CardIdentity card in _cardsInPlay)
         {
             _model.Deck.Discard(card);
         }
         _cardsInPlay.Clear();
+        _cardsInPlay.Add(sleeveCard);
     }
 
     public void AddInputListeners()
