@@ -118,6 +118,12 @@ public class Game : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        // Outside PlayerTurn the keys set no flag, as a flag left set would decide a later round.
+        if (_stateMachine.ActiveStateName != State.PlayerTurn)
+        {
+            return;
+        }
+
         if (Input.GetKeyDown(KeyCode.W)) //W == Win
         {
             cheatToWin = true;

@@ -106,8 +106,11 @@ public class HandModel : IComparable<HandModel>
 
     public int CompareTo(HandModel other)
     {
-        // Last() is the highest valid total. The result is negative when this hand is higher, so
-        // an ascending sort puts the strongest hand first.
-        return other.GetPotentialTotals().Last() - GetPotentialTotals().Last();
+        // Last() is the highest valid total, and a busted total (over 21) counts as 0, below every
+        // hand that stands. The result is negative when this hand is higher, so an ascending sort
+        // puts the strongest hand first.
+        int total = GetPotentialTotals().Last();
+        int otherTotal = other.GetPotentialTotals().Last();
+        return (otherTotal > 21 ? 0 : otherTotal) - (total > 21 ? 0 : total);
     }
 }

@@ -16,8 +16,9 @@ public class NumberTextAnimator : MonoBehaviour
     {
         if (animate)
         {
-            // A new tween is started without killing the previous one, so two animations can write
-            // currentValue at once; the value starts from wherever currentValue currently is.
+            // The previous tween is killed so only one animation writes currentValue; the value
+            // starts from wherever currentValue currently is.
+            _tweener?.Kill();
             _tweener = DOTween.To(() => currentValue, x => currentValue = x, newValue, 1f)
                 .OnUpdate(UpdateText);
         }

@@ -14,6 +14,8 @@ public class ResultsText : MonoBehaviour
     [SerializeField]
     private GameObject _textContainer;
 
+    private Coroutine _showCoroutine;
+
     private void Awake()
     {
         // Hidden at start so the results text only appears once ShowText runs.
@@ -27,9 +29,13 @@ public class ResultsText : MonoBehaviour
             textMesh.text = text;
         }
 
-        // Each call starts its own coroutine; an earlier one still running can hide the container
-        // while a later message is showing.
-        StartCoroutine(ShowCoroutine(duration));
+        // An earlier coroutine still running is stopped, so it cannot hide the container while this
+        // message is showing.
+        if (_showCoroutine != null)
+        {
+            StopCoroutine(_showCoroutine);
+        }
+        _showCoroutine = StartCoroutine(ShowCoroutine(duration));
     }
 
     private IEnumerator ShowCoroutine(float duration)

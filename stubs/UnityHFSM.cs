@@ -60,6 +60,8 @@ namespace UnityHFSM
         private readonly Stateless.StateMachine<TStateId, TEvent> _machine;
         private TStateId _activeState;
 
+        public TStateId ActiveStateName => _activeState;
+
         public StateMachine()
         {
             _machine = new Stateless.StateMachine<TStateId, TEvent>(() => _activeState, s => _activeState = s, FiringMode.Immediate);

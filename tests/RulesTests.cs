@@ -22,6 +22,7 @@ public class RulesTests
         Assert.Equal(17, aceSix.GetBestTotal());
         Assert.Equal(new[] { 11, 21 }, Hand(Value.Ace, Value.Ace, Value.Nine).GetPotentialTotals());
         Assert.Equal(new[] { 24 }, Hand(Value.Ten, Value.Nine, Value.Five).GetPotentialTotals());
+        Assert.True(Hand(Value.Ten, Value.Nine).CompareTo(Hand(Value.Ten, Value.Nine, Value.Five)) < 0);
     }
 
     [Fact]
