@@ -36,9 +36,7 @@ public class TableController
     public TableController(GameModel gameModel, IGameView tableView)
     {
         _model = gameModel;
-        // The cast throws if the view passed in is not a TableView, even though the field is typed
-        // as the interface.
-        _view  = (TableView)tableView;
+        _view = tableView;
         _view.Initialize();
 
         //set up the hand controllers and views
