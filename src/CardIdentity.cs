@@ -138,6 +138,6 @@ public struct CardIdentity
 
     public override int GetHashCode()
     {
-        return HashCode.Combine((int)Suit, (int)Value);
+        return HashCode.Combine(Suit, Value);
     }
 }

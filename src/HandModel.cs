@@ -49,8 +49,7 @@ public class HandModel : IComparable<HandModel>
             }
             else
             {
-                int total = card.Value.ToInts().First();
-                highestTotal += total;
+                highestTotal += card.Value.ToInts().First();
             }
         }
 

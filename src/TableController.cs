@@ -245,7 +245,7 @@ public class TableController
 
             // Arm order matters: player blackjack and bust are settled before dealer bust, so a
             // busted player loses even if the dealer also busts.
-            HandResultId tempId = playerHandStatus switch
+            Id = playerHandStatus switch
             {
                 HandStatus.Blackjack when dealerHandStatus == HandStatus.Blackjack => HandResultId.Push,
                 HandStatus.Blackjack => HandResultId.Blackjack,
@@ -263,8 +263,6 @@ public class TableController
                 _ => throw new System.ArgumentOutOfRangeException(
                         $"Cannot determine result for hands with statuses {playerHandStatus} and {dealerHandStatus} and delta {delta}"),
             };
-
-            Id = tempId;
         }
     }
 
