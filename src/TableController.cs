@@ -142,7 +142,7 @@ public class TableController
         int[] potentialTotals = _playerHand.Model.GetPotentialTotals();
         // The first potential total is checked separately because a hand of 21 made with more than
         // two cards is still Live, yet hitting further could only bust.
-        shouldEnable = shouldEnable && potentialTotals[0] < 21;
+        shouldEnable = shouldEnable && potentialTotals[0] < _rules.Blackjack;
 
         _view.SetHitButtonEnabled(shouldEnable);
 
