@@ -13,7 +13,7 @@ public class DealerAvatar : MonoBehaviour
 
     private DealerProfile _currentProfile;
     // const values to make certain motions pixel-perfect
-    private const float PixelSize = 0.027777778f;
+    private const float PixelSize = 1f / 36f;
     
     private Vector3 startingPosition;
     
