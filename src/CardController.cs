@@ -1,8 +1,8 @@
+/// <summary>
+/// Pairs the card data with the view that displays it.
+/// </summary>
 public class CardController
 {
-    /// <summary>
-    /// Pairs the card data with the view that displays it.
-    /// </summary>
     public CardIdentity CardIdentity { get; }
     public CardView CardView { get; }
 

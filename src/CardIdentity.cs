@@ -80,13 +80,13 @@ public static class CardIdentityExtensions
         }
     }
 
+    // Aces carry both totals, 1 and 11, so a hand total has to pick per ace; every other value
+    // returns a single entry.
     public static int[] ToInts(this Value value)
     {
         switch (value)
         {
             case Value.Undefined:
-                // Aces carry both totals, 1 and 11, so a hand total has to pick per ace; every
-                // other value returns a single entry.
                 return new int[] { 0 };
             case Value.Ace:
                 return new int[] { 1, 11 };
