@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs played through the example's scene and the engine stand-in's frames.
+/// The game played through the example's scene and the engine stand-in's frames.
 /// </summary>
 public class SceneTests
 {
