@@ -14,19 +14,17 @@ public class NumberTextAnimator : MonoBehaviour
 
     public void UpdateValue(int newValue, bool animate)
     {
+        // Kill any running tween first so it cannot overwrite the value set here on a later
+        // frame.
+        _tweener?.Kill();
         if (animate)
         {
-            // The previous tween is killed so only one animation writes currentValue; the value
-            // starts from wherever currentValue currently is.
-            _tweener?.Kill();
+            // The new tween starts from wherever currentValue currently is.
             _tweener = DOTween.To(() => currentValue, x => currentValue = x, newValue, 1f)
                 .OnUpdate(UpdateText);
         }
         else
         {
-            // Kill any running tween first so it cannot overwrite the value set here on a later
-            // frame.
-            _tweener?.Kill();
             _tweener = null;
             currentValue = newValue;
             UpdateText();
